@@ -1,0 +1,12 @@
+using CoreLocation;
+using UIKit;
+
+namespace BrilaVan.Utils
+{
+    public class DistanceHelper
+    {					 
+        public DistanceHelper()
+        {
+        }
+    }
+}

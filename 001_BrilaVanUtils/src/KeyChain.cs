@@ -1,0 +1,14 @@
+using Foundation;
+using UIKit;
+
+
+namespace BrilaVan.Utils
+{
+	public class KeyChain
+	{
+		public KeyChain()
+		{
+		}
+
+	}
+}

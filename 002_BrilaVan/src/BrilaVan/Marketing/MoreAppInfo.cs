@@ -1,0 +1,29 @@
+namespace BrilaVan.Marketing
+{
+	public class MoreAppInfo
+	{
+		public string Name
+		{
+			get;
+			set;
+		}
+		
+		public string Description
+		{
+			get;
+			set;
+		}
+		
+		public string Url
+		{
+			get;
+			set;
+		}
+		
+		public byte[] Icon
+		{
+			get;
+			set;
+		}
+	}
+}

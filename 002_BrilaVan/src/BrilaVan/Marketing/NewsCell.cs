@@ -1,0 +1,42 @@
+using CoreGraphics;
+using Foundation;
+using UIKit;
+using BrilaVan.Utils;
+
+namespace BrilaVan.Marketing
+{
+	public class NewsCell : UITableViewCell
+	{
+		static UIFont font = UIFont.BoldSystemFontOfSize(18);
+		
+		public NewsCell(NSString reuseIdentifier) : base(UITableViewCellStyle.Default, reuseIdentifier)
+		{
+			TextLabel.Font = font;
+		}
+		
+		public void UpdateCell(string caption, UIImage image)
+		{
+			TextLabel.Text = caption;
+			if (image != null)
+			{
+				ImageView.Image = image;
+			}
+			
+			SetNeedsLayout();
+		}
+		
+		public override void LayoutSubviews()
+		{
+			base.LayoutSubviews();
+			var tableView = Superview == null ? null : Superview.Superview as GroupedTableWithBackgroundView;
+			
+			if (tableView != null)
+			{
+				var x = tableView.CellContentWidth;
+				var contentView = ContentView.Frame;
+				ContentView.Frame = new CGRect(contentView.X, contentView.Y, x, contentView.Height);
+				ContentView.BackgroundColor = BackgroundColor;
+			}
+		}
+	}
+}
