@@ -3,7 +3,7 @@ using UIKit;
 using BrilaVan.Utils;
 using FlurryAnalytics;
 
-namespace BrilaVan.Utils
+namespace BrilaVan.Utils.Analytics
 {
     /// <summary>
     /// Flurry.

@@ -28,6 +28,7 @@ namespace BrilaVan.Utils
                         this.BackgroundColor =UIColor.LightGray;
                     }
                     base.Enabled = value;
+                    SetNeedsDisplay ();
                 }
             }		
 
