@@ -25,6 +25,33 @@ namespace BrilaVan.Tests
 		static extern int sigaction(int signal, IntPtr action, IntPtr oldAction);
 
 		[Fact]
+		public void RatingAlertComesAtTheTenthLaunchAndNotOnceAsked()
+		{
+			Defaults.RemoveObject("Number Of Launches");
+			Defaults.RemoveObject("Asked For Rating");
+			var counted = Run("", () =>
+			{
+				for (int launch = 1; launch < 9; launch++)
+					AskForRating.ShowDialog(42);
+				AskForRating.SaveLaunchesCount();
+			});
+			Assert.Equal("", counted);
+			Assert.Equal(9, (int)Defaults.IntForKey("Number Of Launches"));
+
+			var tenth = Run("1", () => AskForRating.ShowDialog(42));
+			Assert.Contains("alert: Rate this app | If you enjoy Test App, would you take a moment to rate it? | [0 No, send feedback] [1 Yes, rate it]", tenth);
+			Assert.Contains("opened: http://itunes.apple.com/WebObjects/MZStore.woa/wa/viewContentsUserReviews?id=42&", tenth);
+			Assert.Equal("", Run("", () => AskForRating.ShowDialog(42)));
+		}
+
+		[Fact]
+		public void RatingAlertsNoDraftsTheFeedbackMail()
+		{
+			var shown = Run("0", () => AskForRating.ShowFeedbackEmail(Vc));
+			Assert.EndsWith("mail draft: to info@company.example | Feedback for Test App | \n", shown);
+		}
+
+		[Fact]
 		public void DialNumberCalls()
 		{
 			Assert.Equal("opened: tel://555-0100\n", Run("", () => DeviceIntegration.DialNumber("555-0100")));

@@ -66,8 +66,8 @@ namespace BrilaVan.Utils
 
             if (prefAsked == false)
             {
-                // Once a device starts the app 10+ times - ask for ratings
-                if (prefCount >= 10)
+                // Once a device starts the app 10+ times (the launches counted and this one) - ask for ratings
+                if (prefCount + 1 >= 10)
                 {
                     ShowFeedbackEmail(UIApplication.SharedApplication.KeyWindow.RootViewController);
                 }
@@ -88,6 +88,8 @@ namespace BrilaVan.Utils
         public static void ShowFeedbackEmail(UIViewController controller)
         {
             askedForRating = true;
+            NSUserDefaults.StandardUserDefaults.SetBool(true, ASKED_FOR_RATING);
+            NSUserDefaults.StandardUserDefaults.Synchronize();
             string msg = Locali.Say("ASK_FOR_RATING_MESSAGE", AppInfo.AppName);
             alert = new UIAlertView(Locali.Say("ASK_FOR_RATING_TITLE"), msg, null, Locali.Say("ASK_FOR_RATING_NO"), Locali.Say("ASK_FOR_RATING_YES"));
             EventHandler<UIButtonEventArgs> clicked = delegate (object sender, UIButtonEventArgs args)
