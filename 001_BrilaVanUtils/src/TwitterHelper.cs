@@ -28,10 +28,22 @@ namespace BrilaVan.Utils
 
 		public static void ComposeSimpleTweet(UIViewController vc, string text)
 		{
+			ComposeSimpleTweet(null, vc, text);
 		}	
 
         public static void ComposeTweet(UIViewController vc, string text, string link, string imageName)
         {
+			if(TWTweetComposeViewController.CanSendTweet) 
+			{ 
+                TWTweetComposeViewController tweetSheet = new TWTweetComposeViewController ();
+                tweetSheet.SetInitialText (text);
+                tweetSheet.AddUrl(NSUrl.FromString(link));
+                tweetSheet.AddImage(UIImage.FromBundle(imageName));
+                tweetSheet.SetCompletionHandler(delegate(TWTweetComposeViewControllerResult r) {
+                    vc.DismissViewController(true, null);
+                });
+                vc.PresentViewController(tweetSheet, true, null);			
+			}
         }	
 
         public static void PublicTimeline(UITextView display, UIView view)
