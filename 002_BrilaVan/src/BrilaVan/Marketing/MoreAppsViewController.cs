@@ -32,6 +32,11 @@ namespace BrilaVan.Marketing
 			}
 		}
 		
+		public override UITableView MakeTableView (CGRect bounds, UITableViewStyle style)
+		{
+			return new GroupedTableWithBackgroundView (bounds) { ContentInset = new UIEdgeInsets (0, 0, insetHeight, 0) };
+		}
+		
 		public override void ViewDidLoad ()
 		{
 			if (showSpinner)

@@ -17,6 +17,13 @@ namespace BrilaVan.Marketing
 			URL = url;
 		}
 					
+		public override UITableViewCell GetCell (UITableView tv)
+		{
+			var cell = tv.DequeueReusableCell(kMyIdentifier) as NewsCell ?? new NewsCell(kMyIdentifier);
+			cell.UpdateCell(Caption, null);
+			return cell;
+		}
+		
 		public override void Selected (DialogViewController dvc, UITableView tableView, NSIndexPath path)
 		{
 			OpenDetails(URL);
