@@ -171,14 +171,15 @@ static class Program
 	static void ShowMoreApps(string appId, System.Collections.Generic.Dictionary<string, string> options)
 	{
 		bool all = options.ContainsKey("all"), padding = options.TryGetValue("inset", out var inset);
+		int insetHeight = padding ? int.Parse(inset) : 0;
 		if (options.TryGetValue("color", out var rgb))
 		{
 			var c = rgb.Split(',').Select(int.Parse).ToArray();
 			var color = UIColor.FromRGB(c[0], c[1], c[2]);
-			NagMessageService.ShowMoreApps(appId, all, navigation, padding, color, color, padding ? int.Parse(inset) : 0);
+			NagMessageService.ShowMoreApps(appId, all, navigation, padding, color, color, insetHeight);
 		}
 		else
-			NagMessageService.ShowMoreApps(appId, all, navigation, padding, padding ? int.Parse(inset) : 0);
+			NagMessageService.ShowMoreApps(appId, all, navigation, padding, insetHeight);
 		if (!options.TryGetValue("tap", out var tap))
 			return;
 		RunMainLoop();

@@ -589,7 +589,6 @@ namespace UIKit
 					for (nint row = 0; row < Source.RowsInSection(this, section); row++)
 					{
 						var cell = Source.GetCell(this, NSIndexPath.FromRowSection(row, section));
-						reusable.Remove(cell);
 						shown[section + "," + row] = cell;
 						wrapper.AddSubview(cell);
 						cell.LayoutSubviews();
