@@ -38,7 +38,7 @@ static class Program
 		"timeline                               TwitterHelper.PublicTimeline",
 		"crash                                  CrashReporting.HookCrashReporterWithMono",
 		"nag <appId>                            NagMessageService.ShowNagMessageIfAvailable",
-		"more-apps <appId> [all] [color:r,g,b] [inset:N] [tap:row]   NagMessageService.ShowMoreApps",
+		"more-apps <appId> [all] [color:r,g,b] [inset:N] [tap:row] [refresh]   NagMessageService.ShowMoreApps",
 	};
 
 	static UINavigationController navigation;
@@ -89,9 +89,10 @@ static class Program
 			case "calendar": DeviceIntegration.CreateCalendarEvent(Date(a[2]), Date(a[3]), a[0], a[1]); break;
 			case "notify": DeviceIntegration.ScheduleLocalNotification(Date(a[0]), a[1], a[2], a[3]); break;
 			case "map":
-				var map = new MKMapView();
+				var map = new MKMapView { Frame = UIScreen.MainScreen.Bounds };
 				DeviceIntegration.CreateMapSegmentedControl(map);
 				var control = map.Subviews.OfType<UISegmentedControl>().Single();
+				Console.WriteLine("control at: " + control.Frame.X + ", " + control.Frame.Y);
 				foreach (var segment in a)
 				{
 					control.SelectedSegment = int.Parse(segment);
@@ -180,9 +181,10 @@ static class Program
 		}
 		else
 			NagMessageService.ShowMoreApps(appId, all, navigation, padding, insetHeight);
-		if (!options.TryGetValue("tap", out var tap))
-			return;
 		RunMainLoop();
-		(navigation.TopViewController as DialogViewController)?.Selected(NSIndexPath.FromRowSection(int.Parse(tap), 0));
+		if (options.ContainsKey("refresh"))
+			(navigation.TopViewController as DialogViewController)?.TriggerRefresh();
+		if (options.TryGetValue("tap", out var tap))
+			(navigation.TopViewController as DialogViewController)?.Selected(NSIndexPath.FromRowSection(int.Parse(tap), 0));
 	}
 }

@@ -121,9 +121,10 @@ namespace BrilaVan.Tests
 		[Fact]
 		public void MapSegmentsSwitchTheMapType()
 		{
-			var map = new MKMapView();
+			var map = new MKMapView { Frame = new CGRect(0, 0, 320, 568) };
 			DeviceIntegration.CreateMapSegmentedControl(map);
 			var control = map.Subviews.OfType<UISegmentedControl>().Single();
+			Assert.Equal((94, 459), ((int)control.Frame.X, (int)control.Frame.Y));
 			var shown = Run("", () =>
 			{
 				control.SelectedSegment = 1;
@@ -144,7 +145,13 @@ namespace BrilaVan.Tests
 			setenv("IOS_HW_MACHINE", "iPhone6,1", 1);
 			Assert.Equal(IOSDeviceHardware.IOSHardware.iPhone5SGlobal, IOSDeviceHardware.Version);
 			setenv("IOS_HW_MACHINE", "iPhone7,2", 1);
-			Assert.Equal(IOSDeviceHardware.IOSHardware.iPhone3GS, IOSDeviceHardware.Version);
+			Assert.Equal(IOSDeviceHardware.IOSHardware.iPhone6, IOSDeviceHardware.Version);
+			setenv("IOS_HW_MACHINE", "iPad4,4", 1);
+			Assert.Equal(IOSDeviceHardware.IOSHardware.iPadMini2G, IOSDeviceHardware.Version);
+			setenv("IOS_HW_MACHINE", "iPad4,1", 1);
+			Assert.Equal(IOSDeviceHardware.IOSHardware.iPadAir, IOSDeviceHardware.Version);
+			setenv("IOS_HW_MACHINE", "iPad3,4", 1);
+			Assert.Equal(IOSDeviceHardware.IOSHardware.iPad4, IOSDeviceHardware.Version);
 		}
 
 		[Fact]

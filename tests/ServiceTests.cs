@@ -67,6 +67,7 @@ namespace BrilaVan.Tests
 			var controller = Assert.IsType<MoreAppsViewController>(Navigation.TopViewController);
 			Assert.Equal("opened: http://apps.company.example/timer\n", Run("", () => controller.Selected(NSIndexPath.FromRowSection(1, 0))));
 			Assert.Null(controller.TableView.IndexPathForSelectedRow);
+			Assert.Equal("refreshing: More Apps\nrefreshed: More Apps\nrow: BrilaVan Notes\nrow: Tea Timer\n", Run("", controller.TriggerRefresh));
 		}
 
 		[Fact]

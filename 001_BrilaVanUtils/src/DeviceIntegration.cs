@@ -171,7 +171,7 @@ namespace BrilaVan.Utils
         {
             var eventStore = new EKEventStore();
 
-            eventStore.RequestAccess(EKEntityType.Event, (bool granted, NSError e) =>
+            eventStore.RequestAccess(EKEntityType.Event, (bool granted, NSError e) => UIApplication.SharedApplication.BeginInvokeOnMainThread(() =>
             {
                 if (granted)
                 {
@@ -184,7 +184,8 @@ namespace BrilaVan.Utils
                     newEvent.Calendar = eventStore.DefaultCalendarForNewEvents;
 
                     NSError err;
-                    eventStore.SaveEvent(newEvent, EKSpan.ThisEvent, out err);
+                    if (!eventStore.SaveEvent(newEvent, EKSpan.ThisEvent, out err))
+                        new UIAlertView(Locali.Say("PROBLEM"), err.LocalizedDescription, null, Locali.Say("CLOSE"), null).Show();
                 }
                 else
                 {
@@ -193,7 +194,7 @@ namespace BrilaVan.Utils
                     alert.Clicked += (obj, args) => alert.DismissWithClickedButtonIndex(0, true);
                     alert.Show();
                 }
-            });          
+            }));          
         }
 
         public static void ScheduleLocalNotification(DateTime date, string alert, string id, string field_name)
@@ -241,10 +242,11 @@ namespace BrilaVan.Utils
                     mapView.MapType = MKMapType.Satellite;
                 }
 
-                segmentedControl.BringSubviewToFront(mapView);
+                mapView.BringSubviewToFront(segmentedControl);
             };
 
             mapView.AddSubview(segmentedControl);
+            segmentedControl.TranslatesAutoresizingMaskIntoConstraints = false;
             segmentedControl.CenterXAnchor.ConstraintEqualTo(mapView.CenterXAnchor).Active = true;
             segmentedControl.BottomAnchor.ConstraintEqualTo(mapView.BottomAnchor, -80).Active = true;
         }
@@ -265,6 +267,8 @@ namespace BrilaVan.Utils
 
             NSError e;
             player = AVAudioPlayer.FromUrl(url, out e);
+            if (player == null)
+                return;
             player.PrepareToPlay();
 
             player.Play();

@@ -97,25 +97,40 @@ namespace BrilaVan.Utils
                     switch (hardwareModel)
                     {
                         case "iPad4,8":
-                            return IOSHardware.iPadRetinaSimulator;
+                            return IOSHardware.iPadMini3Cellular;
 
                         case "iPad4,7":
-                            return IOSHardware.iPadRetinaSimulator;
+                            return IOSHardware.iPadMini3WiFi;
+
+                        case "iPad4,6":
+                            return IOSHardware.iPadMini2China;
+
+                        case "iPad4,5":
+                            return IOSHardware.iPadMini2GCellular;
+
+                        case "iPad4,4":
+                            return IOSHardware.iPadMini2G;
 
                         case "iPad4,3":
-                            return IOSHardware.iPadRetinaSimulator;
+                            return IOSHardware.iPadAirCellular;
 
                         case "iPad4,2":
-                            return IOSHardware.iPadRetinaSimulator;
+                            return IOSHardware.iPadAirCellular;
 
                         case "iPad4,1":
-                            return IOSHardware.iPadRetinaSimulator;
+                            return IOSHardware.iPadAir;
 
                         case "iPad3,6":
-                            return IOSHardware.iPadRetinaSimulator;
+                            return IOSHardware.iPad4CDMAGSM;
 
                         case "iPad3,5":
-                            return IOSHardware.iPadRetinaSimulator;
+                            return IOSHardware.iPad4GSM;
+
+                        case "iPhone7,2":
+                            return IOSHardware.iPhone6;
+
+                        case "iPhone7,1":
+                            return IOSHardware.iPhone6Plus;
 
                         case "iPhone6,2":
                             return IOSHardware.iPhone5SGSM;
@@ -148,16 +163,16 @@ namespace BrilaVan.Utils
                             return IOSHardware.iPodTouch3G;
 
                         case "iPad3,4":
-                            return IOSHardware.iPad;
+                            return IOSHardware.iPad4;
 
                         case "iPad3,3":
-                            return IOSHardware.iPad;
+                            return IOSHardware.iPad3GSM;
 
                         case "iPad3,2":
-                            return IOSHardware.iPad;
+                            return IOSHardware.iPad3CDMA;
 
                         case "iPad3,1":
-                            return IOSHardware.iPad;
+                            return IOSHardware.iPad3;
 
                         case "iPad2,5":
                             return IOSHardware.iPadMini;

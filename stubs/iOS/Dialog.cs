@@ -116,6 +116,28 @@ namespace MonoTouch.Dialog
 		public UITableView TableView { get; private set; }
 
 		public event EventHandler RefreshRequested;
+		bool refreshing;
+
+		/// <summary>
+		/// The person pulls the table down: where the controller handles it, the refresh view shows until
+		/// ReloadComplete.
+		/// </summary>
+		public void TriggerRefresh()
+		{
+			if (RefreshRequested == null || refreshing)
+				return;
+			refreshing = true;
+			Device.Show("refreshing: " + Title);
+			RefreshRequested(this, EventArgs.Empty);
+		}
+
+		public void ReloadComplete()
+		{
+			if (!refreshing)
+				return;
+			refreshing = false;
+			Device.Show("refreshed: " + Title);
+		}
 
 		public virtual UITableView MakeTableView(CGRect bounds, UITableViewStyle style)
 		{

@@ -65,6 +65,8 @@ namespace Foundation
 		Thread thread;
 		int othersBusy;
 
+		internal bool IsMainThread => thread == null || Thread.CurrentThread == thread;
+
 		internal void Post(Action action)
 		{
 			queue.Add(action);
@@ -106,6 +108,7 @@ namespace Foundation
 		/// </summary>
 		public void RunUntil(NSDate date)
 		{
+			thread = Thread.CurrentThread;
 			for (int idle = 0; DateTime.Now < date.Value && idle < 4;)
 			{
 				if (queue.TryTake(out var action, 50))
@@ -146,6 +149,8 @@ namespace Foundation
 		{
 			this.description = description;
 		}
+
+		public string LocalizedDescription => description;
 
 		public override string ToString()
 		{

@@ -156,8 +156,8 @@ namespace AVFoundation
 
 		public static AVAudioPlayer FromUrl(NSUrl url, out NSError error)
 		{
-			error = null;
-			return new AVAudioPlayer { url = url };
+			error = url == null ? new NSError("no sound file") : null;
+			return url == null ? null : new AVAudioPlayer { url = url };
 		}
 
 		public bool PrepareToPlay()
@@ -211,17 +211,21 @@ namespace EventKit
 		public EKCalendar DefaultCalendarForNewEvents { get; } = new EKCalendar { Title = "Calendar" };
 
 		/// <summary>
-		/// The person answers the permission prompt from the next input line: 1 allows.
+		/// The person answers the permission prompt from the next input line: 1 allows. As on iOS, the completion
+		/// runs on a worker thread.
 		/// </summary>
 		public void RequestAccess(EKEntityType entityType, Action<bool, NSError> completion)
 		{
 			Device.Show("permission: calendar | [0 Don't Allow] [1 OK]");
-			completion(Device.Answer() == "1", null);
+			var granted = Device.Answer() == "1";
+			ThreadPool.QueueUserWorkItem(state => completion(granted, null));
 		}
 
 		public bool SaveEvent(EKEvent theEvent, EKSpan span, out NSError error)
 		{
-			error = null;
+			error = theEvent.EndDate.Value < theEvent.StartDate.Value ? new NSError("The event ends before it starts.") : null;
+			if (error != null)
+				return false;
 			Device.Show(string.Format("calendar event saved: {0} | {1} | {2} - {3} | {4}", theEvent.Title, theEvent.Location, theEvent.StartDate, theEvent.EndDate, theEvent.Calendar?.Title));
 			return true;
 		}

@@ -18,6 +18,15 @@ namespace UIKit
 
 		public UIWindow KeyWindow { get; internal set; }
 
+		/// <summary>
+		/// UIKit may only be called on the main thread.
+		/// </summary>
+		public static void EnsureUIThread()
+		{
+			if (!NSRunLoop.Main.IsMainThread)
+				throw new UIKitThreadAccessException();
+		}
+
 		public bool NetworkActivityIndicatorVisible
 		{
 			get { return networkActivityIndicatorVisible; }
@@ -135,16 +144,73 @@ namespace UIKit
 		}
 	}
 
-	public class NSLayoutConstraint : NSObject
+	public class UIKitThreadAccessException : Exception
 	{
-		public bool Active { get; set; }
+		public UIKitThreadAccessException() : base("UIKit was called off the main thread")
+		{
+		}
 	}
 
+	public class NSLayoutConstraint : NSObject
+	{
+		readonly NSLayoutAnchor first, second;
+		readonly nfloat constant;
+		bool active;
+
+		internal NSLayoutConstraint(NSLayoutAnchor first, NSLayoutAnchor second, nfloat constant)
+		{
+			this.first = first;
+			this.second = second;
+			this.constant = constant;
+		}
+
+		/// <summary>
+		/// Activating moves the first view so that its anchor stands at the second's plus the constant. A view
+		/// that still translates its autoresizing mask into constraints is held at its frame: the two conflict,
+		/// and the new constraint gives way.
+		/// </summary>
+		public bool Active
+		{
+			get { return active; }
+			set
+			{
+				active = value;
+				var view = first.View;
+				if (!value || view.TranslatesAutoresizingMaskIntoConstraints)
+					return;
+				var other = second.View == view.Superview ? new CGRect(0, 0, view.Superview.Frame.Width, view.Superview.Frame.Height) : second.View.Frame;
+				view.Frame = first.Place(view.Frame, second.Position(other) + constant);
+			}
+		}
+	}
+
+	/// <summary>
+	/// A view's horizontal centre or its bottom.
+	/// </summary>
 	public class NSLayoutAnchor : NSObject
 	{
+		internal readonly UIView View;
+		readonly bool centerX;
+
+		internal NSLayoutAnchor(UIView view, bool centerX)
+		{
+			View = view;
+			this.centerX = centerX;
+		}
+
+		internal nfloat Position(CGRect frame)
+		{
+			return centerX ? frame.X + frame.Width / 2 : frame.Y + frame.Height;
+		}
+
+		internal CGRect Place(CGRect frame, nfloat position)
+		{
+			return centerX ? new CGRect(position - frame.Width / 2, frame.Y, frame.Width, frame.Height) : new CGRect(frame.X, position - frame.Height, frame.Width, frame.Height);
+		}
+
 		public NSLayoutConstraint ConstraintEqualTo(NSLayoutAnchor anchor, nfloat constant = default)
 		{
-			return new NSLayoutConstraint();
+			return new NSLayoutConstraint(this, anchor, constant);
 		}
 	}
 
@@ -165,11 +231,12 @@ namespace UIKit
 		public UIColor BackgroundColor { get; set; }
 		public UIColor TintColor { get; set; }
 		public bool AutosizesSubviews { get; set; }
+		public bool TranslatesAutoresizingMaskIntoConstraints { get; set; } = true;
 		public CALayer Layer { get; } = new CALayer();
 		public UIView Superview { get; private set; }
 		public UIView[] Subviews => subviews.ToArray();
-		public NSLayoutAnchor CenterXAnchor { get; } = new NSLayoutAnchor();
-		public NSLayoutAnchor BottomAnchor { get; } = new NSLayoutAnchor();
+		public NSLayoutAnchor CenterXAnchor => new NSLayoutAnchor(this, true);
+		public NSLayoutAnchor BottomAnchor => new NSLayoutAnchor(this, false);
 
 		public void AddSubview(UIView view)
 		{
@@ -372,6 +439,7 @@ namespace UIKit
 
 		public void Show()
 		{
+			UIApplication.EnsureUIThread();
 			Device.Show(string.Format("alert: {0} | {1} | {2}", title, message, string.Join(" ", buttons.Select((button, index) => "[" + index + " " + button + "]"))));
 			if (nint.TryParse(Device.Answer(), out var index) && index >= 0 && index < buttons.Count)
 				Clicked?.Invoke(this, new UIButtonEventArgs(index));

@@ -49,7 +49,7 @@ namespace BrilaVan.Marketing
 				rootView.ViewBackgroundColor = viewBackgroundColor;
 			}
 			
-			BrilaVan.Utils.IOSVersionCheck.Perform (delegate { RefreshRequested+=(obj, answer)=> { }; } ).IfVersionHigherThanEqualTo4_2 ();
+			BrilaVan.Utils.IOSVersionCheck.Perform (delegate { RefreshRequested+=(obj, answer)=> { LoadData(); ReloadComplete(); }; } ).IfVersionHigherThanEqualTo4_2 ();
 		}
 		
 		public void LoadData()

@@ -17,10 +17,7 @@ namespace BrilaVan.Marketing
 		public void UpdateCell(string caption, UIImage image)
 		{
 			TextLabel.Text = caption;
-			if (image != null)
-			{
-				ImageView.Image = image;
-			}
+			ImageView.Image = image;
 			
 			SetNeedsLayout();
 		}
