@@ -182,9 +182,10 @@ static class Program
 		else
 			NagMessageService.ShowMoreApps(appId, all, navigation, padding, insetHeight);
 		RunMainLoop();
+		var shown = navigation.TopViewController as DialogViewController;
 		if (options.ContainsKey("refresh"))
-			(navigation.TopViewController as DialogViewController)?.TriggerRefresh();
+			shown?.TriggerRefresh();
 		if (options.TryGetValue("tap", out var tap))
-			(navigation.TopViewController as DialogViewController)?.Selected(NSIndexPath.FromRowSection(int.Parse(tap), 0));
+			shown?.Selected(NSIndexPath.FromRowSection(int.Parse(tap), 0));
 	}
 }

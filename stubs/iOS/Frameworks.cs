@@ -156,8 +156,11 @@ namespace AVFoundation
 
 		public static AVAudioPlayer FromUrl(NSUrl url, out NSError error)
 		{
-			error = url == null ? new NSError("no sound file") : null;
-			return url == null ? null : new AVAudioPlayer { url = url };
+			error = null;
+			if (url != null)
+				return new AVAudioPlayer { url = url };
+			error = new NSError("no sound file");
+			return null;
 		}
 
 		public bool PrepareToPlay()
@@ -223,9 +226,12 @@ namespace EventKit
 
 		public bool SaveEvent(EKEvent theEvent, EKSpan span, out NSError error)
 		{
-			error = theEvent.EndDate.Value < theEvent.StartDate.Value ? new NSError("The event ends before it starts.") : null;
-			if (error != null)
+			error = null;
+			if (theEvent.EndDate.Value < theEvent.StartDate.Value)
+			{
+				error = new NSError("The event ends before it starts.");
 				return false;
+			}
 			Device.Show(string.Format("calendar event saved: {0} | {1} | {2} - {3} | {4}", theEvent.Title, theEvent.Location, theEvent.StartDate, theEvent.EndDate, theEvent.Calendar?.Title));
 			return true;
 		}
