@@ -100,7 +100,7 @@ namespace BrilaVan.Utils
                 }
                 else
                 {
-                    RateOrEmail();
+                    OpenReviewInStore();
                 }
                 alert.Dispose();
                 alert = null;
@@ -117,7 +117,7 @@ namespace BrilaVan.Utils
             // remember that the user was asked
             NSUserDefaults.StandardUserDefaults.SetBool(true, ASKED_FOR_RATING);
             NSUserDefaults.StandardUserDefaults.Synchronize();
-            RateOrEmail();
+            OpenReviewInStore();
         }
 
         /// <summary>
@@ -125,13 +125,13 @@ namespace BrilaVan.Utils
         /// </summary>
         public static void SaveLaunchesCount()
         {
-            nint prefCount_ = NSUserDefaults.StandardUserDefaults.IntForKey(NUMBER_OF_LAUNCHES);
-            Boolean prefAsked_ = NSUserDefaults.StandardUserDefaults.BoolForKey(ASKED_FOR_RATING);
+            nint prefCount = NSUserDefaults.StandardUserDefaults.IntForKey(NUMBER_OF_LAUNCHES);
+            Boolean prefAsked = NSUserDefaults.StandardUserDefaults.BoolForKey(ASKED_FOR_RATING);
 
-            if (prefAsked_ == false)
+            if (prefAsked == false)
             {
-                prefCount_++;
-                NSUserDefaults.StandardUserDefaults.SetInt(prefCount_, NUMBER_OF_LAUNCHES);
+                prefCount++;
+                NSUserDefaults.StandardUserDefaults.SetInt(prefCount, NUMBER_OF_LAUNCHES);
             }
 
             NSUserDefaults.StandardUserDefaults.Synchronize();
@@ -140,7 +140,7 @@ namespace BrilaVan.Utils
         /// <summary>
         /// Opens the review in store.
         /// </summary>
-        static void RateOrEmail()
+        static void OpenReviewInStore()
         {
             var url = String.Format(STR_URL, _appStoreId);
             UIApplication.SharedApplication.OpenUrl(new NSUrl(url));

@@ -37,9 +37,9 @@ namespace BrilaVan.Utils
         {
             if (UIApplication.SharedApplication.CanOpenUrl(new NSUrl("tel:" + number)))
             {
-                var nfo = new CTTelephonyNetworkInfo();
+                var networkInfo = new CTTelephonyNetworkInfo();
 
-                if (nfo.SubscriberCellularProvider == null || nfo.SubscriberCellularProvider.IsoCountryCode == null)
+                if (networkInfo.SubscriberCellularProvider == null || networkInfo.SubscriberCellularProvider.IsoCountryCode == null)
                 {
                     string title = Locali.Say("CONNECTION_PROBLEM_TITLE");
                     string content = Locali.Say("CONNECTION_PROBLEM_MESSAGE");
@@ -149,11 +149,9 @@ namespace BrilaVan.Utils
                 mail.Dispose();
                 mail = null;
             });
-            if (e.Result.ToString() == "Failed")
+            if (e.Result == MFMailComposeResult.Failed)
             {
-                string title = "";
-
-                title = Locali.Say("EMAIL_NOT_SENT_TITLE");
+                string title = Locali.Say("EMAIL_NOT_SENT_TITLE");
 
                 alert = new UIAlertView(title, "", null, Locali.Say("OK"), null);
                 alert.Clicked += delegate { alert.Dispose(); alert = null; };
@@ -231,7 +229,7 @@ namespace BrilaVan.Utils
             segmentedControl.Frame = new CGRect(segmentedControl.Frame.X, segmentedControl.Frame.Y, 132, 29);
             segmentedControl.AutosizesSubviews = true;
 
-            segmentedControl.ValueChanged += delegate (object e, EventArgs m)
+            segmentedControl.ValueChanged += delegate (object sender, EventArgs args)
             {
                 if (segmentedControl.SelectedSegment == 0)
                 {

@@ -190,16 +190,15 @@ namespace BrilaVan.Utils
                             return IOSHardware.iPad2;
                     }
 
-                    int platform3 = -1;
+                    int platform = -1;
                     if (length > 0)
                     {
-                        string[] separator = new string[] { "," };
-                        string[] parts = hardwareModel.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-                        if (parts.Length == 0 || !int.TryParse(parts[0].Replace("iPhone", "").Replace("iPad", "").Replace("iPod", "").Replace("Watch", ""), out platform3))
-                            platform3 = -1;
+                        string[] parts = hardwareModel.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                        if (parts.Length == 0 || !int.TryParse(parts[0].Replace("iPhone", "").Replace("iPad", "").Replace("iPod", "").Replace("Watch", ""), out platform))
+                            platform = -1;
                     }
 
-                    switch (platform3)
+                    switch (platform)
                     {
                         case 13:
                             return IOSHardware.iPhone6;
