@@ -49,7 +49,7 @@ namespace BrilaVan.Marketing
 				rootView.ViewBackgroundColor = viewBackgroundColor;
 			}
 			
-			BrilaVan.Utils.IOSVersionCheck.Perform (delegate { RefreshRequested+=(obj, answer)=> { LoadData(); ReloadComplete(); }; } ).IfVersionHigherThanEqualTo4_2 ();
+			IOSVersionCheck.Perform (delegate { RefreshRequested+=(sender, args)=> { LoadData(); ReloadComplete(); }; } ).IfVersionHigherThanEqualTo4_2 ();
 		}
 		
 		public void LoadData()
@@ -68,7 +68,7 @@ namespace BrilaVan.Marketing
 		
 		private void StartProgressIndicator()
 		{
-			Action action = new Action(()=>{
+			Action action = ()=>{
 				/* create and configure the "waiting" view */
 				UIView waitingView = new UIView(new CGRect(10, 130, 300, 80));
 				waitingView.BackgroundColor = new UIColor(0f, 0f, 0f, 0.5f);
@@ -82,20 +82,20 @@ namespace BrilaVan.Marketing
 				View.AddSubview(waitingView);				
 				activitySpinner.StartAnimating();
 				progressView = waitingView;
-			});
+			};
 			
 			BeginInvokeOnMainThread(action);
 		}
 		
 		private void StopProgressIndicator()
 		{
-			Action action = new Action(()=>{
+			Action action = ()=>{
 				if (progressView == null)
 					return;
 				
 				progressView.RemoveFromSuperview();
 				progressView = null;
-			});
+			};
 			
 			BeginInvokeOnMainThread(action);
 

@@ -29,9 +29,9 @@ namespace BrilaVan.Marketing
 			
 			if (tableView != null)
 			{
-				var x = tableView.CellContentWidth;
-				var contentView = ContentView.Frame;
-				ContentView.Frame = new CGRect(contentView.X, contentView.Y, x, contentView.Height);
+				var width = tableView.CellContentWidth;
+				var contentFrame = ContentView.Frame;
+				ContentView.Frame = new CGRect(contentFrame.X, contentFrame.Y, width, contentFrame.Height);
 				ContentView.BackgroundColor = BackgroundColor;
 			}
 		}
